@@ -1,7 +1,6 @@
 // Stand-in of the IDE host, written only so this project's code can build and run.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 
 namespace SolbeTec.Core.Utils
@@ -33,14 +32,6 @@ namespace SolbeTec.Core.Utils
         {
             string value = HostMacros()[_macro];
             return _path.StartsWith(value) ? "${" + _macro + "}" + _path.Substring(value.Length) : _path;
-        }
-    }
-
-    public static class EvdaRenPath
-    {
-        public static string Combine(string _a, string _b)
-        {
-            return Path.Combine(_a, _b);
         }
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using CoreResources.AssetCompilers;
 using SolbeTec.DnD;
 using SolbeTec.Core.Utils;
@@ -184,7 +185,7 @@ namespace SolbeTec.Resources
         {
             GMScript self = this.Resource as GMScript;
             // Relative script path joined to the resource directory, giving a single entry.
-            string path = EvdaRenPath.Combine(self.GetDirectory(), self.GetScriptPath());
+            string path = Path.Combine(self.GetDirectory(), self.GetScriptPath());
 
             // We should only have a single one of these.
             return new List<string>() { path };
