@@ -117,7 +117,7 @@ namespace SolbeTec.Plugins.ScriptEditor
                         {
                             if (res is GMScript script)
                             {
-                                DocumentTabItem tab = ownerWindow.AddScriptTab(script);
+                                ownerWindow.AddScriptTab(script);
                             }
                         }
                     }
